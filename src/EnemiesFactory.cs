@@ -215,7 +215,7 @@ public class EnemiesFactory : MonoBehaviour {
 
 
 
-                if (perkType != PerkTypes.none) {
+                if (perkType != PerkTypes.None) {
                     newEnemyObject.GetComponent<EnemyController>().thankHasPerk(perkType);
                 }
 
