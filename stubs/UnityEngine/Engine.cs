@@ -48,6 +48,9 @@ namespace UnityEngine
             Build();
         }
 
+        /// <summary>Closes the network and takes this copy off the host list, as the engine does on quit.</summary>
+        public static void Shutdown() { Network.Shutdown(); }
+
         /// <summary>A prefab and its children take no part in the frame loop; its copies do.</summary>
         public static void MarkPrefab(GameObject prefab) { prefab.prefab = true; }
 

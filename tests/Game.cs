@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the example's scene on the engine stand-in with its own files, and drives it as a player would.</summary>
+static class Game
+{
+    public static readonly List<string> Lines = new List<string>();
+    public static string Folder;
+
+    static Game() { Engine.Output += Lines.Add; }
+
+    /// <summary>Builds the scene with fresh PlayerPrefs and host-list files; prefs holds saved lines.</summary>
+    public static void Start(params string[] prefs)
+    {
+        Folder = Path.Combine(Path.GetTempPath(), "tank-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Folder);
+        File.WriteAllLines(Path.Combine(Folder, "prefs"), prefs);
+        Environment.SetEnvironmentVariable("TANK_PLAYERPREFS", Path.Combine(Folder, "prefs"));
+        Environment.SetEnvironmentVariable("TANK_HOSTS", Path.Combine(Folder, "hosts"));
+        Lines.Clear();
+        Engine.Load(Scene.Build);
+        Engine.Run(0.1f);
+    }
+
+    public static void Run(float seconds) { Engine.Run(seconds); }
+
+    public static GameObject Find(string name)
+    {
+        return Engine.InPlay().FirstOrDefault(o => o.name == name);
+    }
+
+    public static GameObject[] All(string tag)
+    {
+        return GameObject.FindGameObjectsWithTag(tag);
+    }
+
+    public static void Click(string name)
+    {
+        Find(name).GetComponent<Button>().onClick.Invoke();
+    }
+
+    public static void Press(string name)
+    {
+        Find(name).GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData());
+    }
+
+    public static void Release(string name)
+    {
+        Find(name).GetComponent<IPointerUpHandler>().OnPointerUp(new PointerEventData());
+    }
+
+    public static string Text(string name)
+    {
+        return Find(name).GetComponent<Text>().text;
+    }
+
+    public static PlayerController Player { get { return Find("Player").GetComponent<PlayerController>(); } }
+
+    /// <summary>Starts a new game and lets the first enemy arrive.</summary>
+    public static void NewGame()
+    {
+        Start();
+        Click("NewGame");
+        Run(0.1f);
+    }
+
+    public static void Place(GameObject go, float x, float y)
+    {
+        go.transform.position = new Vector3(x, y);
+    }
+
+    public static string Prefs()
+    {
+        return File.ReadAllText(Path.Combine(Folder, "prefs"));
+    }
+}
