@@ -94,12 +94,12 @@ public static class Program
         double frames = 0, resume = 0;
         while (!Engine.QuitRequested)
         {
+            Engine.Step(Engine.FixedStep);
             string command;
             while (Time.realtimeSinceStartup >= resume && !Engine.QuitRequested && commands.TryTake(out command))
             {
                 resume = Time.realtimeSinceStartup + Execute(command);
             }
-            Engine.Step(Engine.FixedStep);
             frames++;
             int ahead = (int)(frames * Engine.FixedStep * 1000 - clock.ElapsedMilliseconds);
             if (ahead > 0) Thread.Sleep(ahead);

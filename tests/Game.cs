@@ -37,6 +37,11 @@ static class Game
         return Engine.InPlay().FirstOrDefault(o => o.name == name);
     }
 
+    public static GameObject At(string name, float x, float y)
+    {
+        return Engine.InPlay().First(o => o.name == name && o.transform.position == new Vector3(x, y));
+    }
+
     public static GameObject[] All(string tag)
     {
         return GameObject.FindGameObjectsWithTag(tag);
@@ -70,6 +75,13 @@ static class Game
         Start();
         Click("NewGame");
         Run(0.1f);
+    }
+
+    /// <summary>Stops the enemies and their arrival for 10 s, as the Clock perk does, so that no stray shot interferes.</summary>
+    public static void Freeze()
+    {
+        Player.stopEnemy();
+        EnemiesFactory.Instance.stopThemAll();
     }
 
     public static void Place(GameObject go, float x, float y)

@@ -225,7 +225,9 @@ namespace UnityEngine
             object[] values = new object[parameters.Length];
             for (int i = 0; i < values.Length; i++)
             {
-                values[i] = i < args.Length ? Convert.ChangeType(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+                Type type = parameters[i].ParameterType;
+                if (i >= args.Length) values[i] = parameters[i].DefaultValue;
+                else values[i] = type.IsInstanceOfType(args[i]) ? args[i] : Convert.ChangeType(args[i], type);
             }
             try { method.Invoke(behaviour, values); }
             catch (Exception e) { LogException(e); }
