@@ -20,14 +20,21 @@ static class Game
     /// <summary>Builds the scene with fresh PlayerPrefs and host-list files; prefs holds saved lines.</summary>
     public static void Start(params string[] prefs)
     {
-        Folder = Path.Combine(Path.GetTempPath(), "tank-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Folder);
+        NewFolder();
         File.WriteAllLines(Path.Combine(Folder, "prefs"), prefs);
         Environment.SetEnvironmentVariable("TANK_PLAYERPREFS", Path.Combine(Folder, "prefs"));
         Environment.SetEnvironmentVariable("TANK_HOSTS", Path.Combine(Folder, "hosts"));
         Lines.Clear();
         Engine.Load(Scene.Build);
         Engine.Run(0.1f);
+    }
+
+    /// <summary>A temp folder of the test's own for the PlayerPrefs and host-list files.</summary>
+    public static void NewFolder()
+    {
+        Engine.Shutdown();
+        Folder = Path.Combine(Path.GetTempPath(), "tank-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Folder);
     }
 
     public static void Run(float seconds) { Engine.Run(seconds); }
