@@ -512,7 +512,7 @@ public class NetworkManager : MonoBehaviour
         // The waiting panel is hidden on whichever peer receives this; only the server continues.
         if (Network.isClient) return;
         player1.SetActive(true);
-        player1.GetComponent<PlayerController>().ResetPosition();
+        player1.GetComponent<PlayerController>().Reset();
         isResetMode = true;
         restartMultiplayerGame();
     }

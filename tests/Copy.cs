@@ -42,15 +42,10 @@ sealed class Copy : IDisposable
     }
 
     /// <summary>Waits, in real time, for the copy to print a line starting with the text.</summary>
-    public string WaitFor(string text, int seconds = 15)
+    public string WaitFor(string text)
     {
-        var clock = Stopwatch.StartNew();
-        string line;
-        while ((line = Lines.FirstOrDefault(l => l.StartsWith(text))) == null)
-        {
-            if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException(text + " not seen in:\n" + string.Join("\n", Lines));
-            Thread.Sleep(20);
-        }
+        string line = null;
+        Until(() => (line = Lines.FirstOrDefault(l => l.StartsWith(text))) != null, () => text + " not seen in:\n" + string.Join("\n", Lines));
         return line;
     }
 
@@ -63,12 +58,12 @@ sealed class Copy : IDisposable
 
     /// <summary>Steps this process's own copy of the game in real time until the condition holds, as
     /// the other copy runs in real time too.</summary>
-    public static void Until(Func<bool> condition, int seconds = 15)
+    public static void Until(Func<bool> condition, Func<string> failure = null)
     {
         var clock = Stopwatch.StartNew();
         while (!condition())
         {
-            if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException(string.Join("\n", Game.Lines));
+            if (clock.Elapsed.TotalSeconds > 15) throw new TimeoutException(failure == null ? string.Join("\n", Game.Lines) : failure());
             Engine.Step(Engine.FixedStep);
             Thread.Sleep(20);
         }

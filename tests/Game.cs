@@ -32,7 +32,7 @@ static class Game
     /// <summary>A temp folder of the test's own for the PlayerPrefs and host-list files.</summary>
     public static void NewFolder()
     {
-        Engine.Shutdown();
+        Engine.Load(() => { });
         Folder = Path.Combine(Path.GetTempPath(), "tank-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Folder);
     }

@@ -1,0 +1,52 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules co-op rests on, with this process's copy of the game as one side.</summary>
+public class CoopRuleTests
+{
+    /// <summary>This copy hosts and accepts the other copy's request.</summary>
+    static Copy Guest()
+    {
+        Game.Start();
+        var guest = new Copy("guest");
+        guest.WaitFor("show RequestMultiplayerGame");
+        guest.Send("click Request");
+        Copy.Until(() => Game.Find("JoinMultiplayerGame") != null);
+        Game.Click("Accept");
+        Copy.Until(() => NetworkManager.isMultiplayer && Game.Find("Player2(Clone)") != null);
+        return guest;
+    }
+
+    [Fact]
+    public void AWonLevelShowsWonMenuHereAndWaitMenuThereAndNextGoesOnInBoth()
+    {
+        using (var guest = Guest())
+        {
+            Copy.Until(() => Game.All("Enemy").Length > 0);
+            Game.Run(5.2f);
+            EnemiesFactory.Instance.killThemAll(false);
+            Copy.Until(() => Game.Find("WonMenu") != null);
+            guest.WaitFor("show WaitMenu");
+            Game.Click("Next");
+            Copy.Until(() => Game.Text("Level") == "2");
+            guest.WaitFor("hide WaitMenu");
+            guest.WaitFor("text Level: 2");
+        }
+    }
+
+    [Fact]
+    public void GameOverShowsThePanelHereAndTheWaitingPanelThereAndReplayRestartsBoth()
+    {
+        using (var guest = Guest())
+        {
+            Game.Player.lives = 1;
+            Game.Player.gotHit();
+            Copy.Until(() => Game.Find("GameOverPanel") != null);
+            guest.WaitFor("show WaitingGameOverPanel");
+            Game.Click("Replay");
+            guest.WaitFor("hide WaitingGameOverPanel");
+            Copy.Until(() => Game.Player.lives == 6);
+        }
+    }
+}
