@@ -82,7 +82,7 @@ public static class Scene
         var scoreParticle = Prefab(Make("ScoreParticle", null));
         scoreParticle.AddComponent<SpriteRenderer>().sprite = Blank("score");
 
-        var bullet = Prefab(Solid("Bullet", null, 0, 0, "Bullet", 0.2f, 0.2f));
+        var bullet = Prefab(Solid("Bullet", null, 0, 0, "Bullet", 0.3f, 0.3f));
         bullet.layer = 8;
         bullet.AddComponent<Rigidbody2D>().isKinematic = true;
         var bulletController = bullet.AddComponent<BulletController>();

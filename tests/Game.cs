@@ -21,9 +21,13 @@ static class Game
     public static void Start(params string[] prefs)
     {
         NewFolder();
+        Load(prefs);
+    }
+
+    /// <summary>Builds the scene in the current folder.</summary>
+    public static void Load(params string[] prefs)
+    {
         File.WriteAllLines(Path.Combine(Folder, "prefs"), prefs);
-        Environment.SetEnvironmentVariable("TANK_PLAYERPREFS", Path.Combine(Folder, "prefs"));
-        Environment.SetEnvironmentVariable("TANK_HOSTS", Path.Combine(Folder, "hosts"));
         Lines.Clear();
         Engine.Load(Scene.Build);
         Engine.Run(0.1f);
@@ -35,6 +39,8 @@ static class Game
         Engine.Load(() => { });
         Folder = Path.Combine(Path.GetTempPath(), "tank-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Folder);
+        Environment.SetEnvironmentVariable("TANK_PLAYERPREFS", Path.Combine(Folder, "prefs"));
+        Environment.SetEnvironmentVariable("TANK_HOSTS", Path.Combine(Folder, "hosts"));
     }
 
     public static void Run(float seconds) { Engine.Run(seconds); }

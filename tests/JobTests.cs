@@ -127,9 +127,9 @@ public class JobTests
         Game.Run(0.1f);
         Assert.NotEqual(MoveDirection.Left, enemy.currentDirection);
         bool shot = false;
-        for (int i = 0; i < 42 && !shot; i++)
+        for (int i = 0; i < 225 && !shot; i++)
         {
-            Game.Run(0.1f);
+            Engine.Step(Engine.FixedStep);
             shot = Game.All("Bullet").Any(b => b.GetComponent<BulletController>().shooter == CharacterType.enemy);
         }
         Assert.True(shot);
