@@ -9,7 +9,7 @@ public class CoopTests
     {
         Game.NewFolder();
         var host = new Copy("host");
-        host.WaitFor("log HostListReceived");
+        Copy.Hosts(1);
         return host;
     }
 

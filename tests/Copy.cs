@@ -49,6 +49,17 @@ sealed class Copy : IDisposable
         return line;
     }
 
+    /// <summary>Waits until the host list names that many hosts.</summary>
+    public static void Hosts(int count)
+    {
+        string hosts = Path.Combine(Game.Folder, "hosts");
+        Until(() =>
+        {
+            try { return File.Exists(hosts) && File.ReadAllLines(hosts).Length == count; }
+            catch (IOException) { return false; }
+        });
+    }
+
     public void Dispose()
     {
         try { Send("quit"); }
