@@ -19,7 +19,7 @@ public class CoopRuleTests
     }
 
     [Fact]
-    public void AWonLevelShowsWonMenuHereAndWaitMenuThereAndNextGoesOnInBoth()
+    public void AWonLevelShowsWonMenuHereAndWaitMenuThereAndNextOrTenSecondsGoOnInBoth()
     {
         using (var guest = Guest())
         {
@@ -28,15 +28,21 @@ public class CoopRuleTests
             EnemiesFactory.Instance.killThemAll(false);
             Copy.Until(() => Game.Find("WonMenu") != null);
             guest.WaitFor("show WaitMenu");
-            Game.Click("Next");
+            Game.Run(10.1f);
             Copy.Until(() => Game.Text("Level") == "2");
             guest.WaitFor("hide WaitMenu");
             guest.WaitFor("text Level: 2");
+            Copy.Until(() => Game.All("Enemy").Length > 0);
+            Game.Run(5.2f);
+            EnemiesFactory.Instance.killThemAll(false);
+            Game.Click("Next");
+            Copy.Until(() => Game.Text("Level") == "4");
+            guest.WaitFor("text Level: 4");
         }
     }
 
     [Fact]
-    public void GameOverShowsThePanelHereAndTheWaitingPanelThereAndReplayRestartsBoth()
+    public void GameOverShowsThePanelHereAndTheWaitingPanelThereAndReplayOrTenSecondsRestartBoth()
     {
         using (var guest = Guest())
         {
@@ -46,6 +52,10 @@ public class CoopRuleTests
             guest.WaitFor("show WaitingGameOverPanel");
             Game.Click("Replay");
             guest.WaitFor("hide WaitingGameOverPanel");
+            Copy.Until(() => Game.Player.lives == 6);
+            Game.Player.lives = 1;
+            Game.Player.gotHit();
+            Game.Run(12);
             Copy.Until(() => Game.Player.lives == 6);
         }
     }
