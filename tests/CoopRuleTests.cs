@@ -59,4 +59,21 @@ public class CoopRuleTests
             Copy.Until(() => Game.Player.lives == 6);
         }
     }
+
+    [Fact]
+    public void HitsCountOnTheHostAndPerksAndBricksAreShared()
+    {
+        using (var guest = Guest())
+        {
+            Copy.Until(() => Game.All("Enemy").Length > 0);
+            Game.Run(2.6f);
+            Game.All("Enemy").Select(e => e.GetComponent<EnemyController>()).Single(e => e.hasPerk).gotHit();
+            Assert.Equal(10, Game.Player.score);
+            var brick = Game.Find("BrickNet(Clone)").GetComponent<BrickController>();
+            for (int i = 0; i < 3; i++) brick.gotHit();
+            guest.Send("wait 0.5", "look");
+            guest.WaitFor("Clock(Clone) Perk");
+            Assert.Equal(3, guest.Lines.Count(l => l.StartsWith("BrickNet(Clone)")));
+        }
+    }
 }

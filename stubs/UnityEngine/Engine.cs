@@ -54,7 +54,7 @@ namespace UnityEngine
         /// <summary>A prefab and its children take no part in the frame loop; its copies do.</summary>
         public static void MarkPrefab(GameObject prefab) { prefab.prefab = true; }
 
-        public static GameObject FindPrefab(string name)
+        internal static GameObject FindPrefab(string name)
         {
             return objects.FirstOrDefault(o => o.prefab && o.name == name);
         }

@@ -17,13 +17,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RPC : Attribute { }
 
-    public enum RPCMode { Server, Others, All }
+    public enum RPCMode { Others, All }
 
     public enum NetworkConnectionError { NoError, CreateSocketOrThreadFailure, ConnectionFailed, TooManyConnectedPlayers }
 
-    public enum NetworkDisconnection { LostConnection, Disconnected }
+    public enum NetworkDisconnection { LostConnection }
 
-    public enum MasterServerEvent { RegistrationSucceeded, HostListReceived }
+    public enum MasterServerEvent { HostListReceived }
 
     public struct NetworkPlayer
     {
@@ -66,11 +66,8 @@ namespace UnityEngine
         /// <summary>All runs it here at once and on the peer; Others on the peer only.</summary>
         public void RPC(string name, RPCMode mode, params object[] args)
         {
-            if (mode == RPCMode.All || (mode == RPCMode.Server && Network.isServer)) Network.Call(this, name, args);
-            if (mode != RPCMode.Server || !Network.isServer)
-            {
-                Network.Send("rpc", viewID.id, name, string.Join("\t", args.Select(Network.Encode)));
-            }
+            if (mode == RPCMode.All) Network.Call(this, name, args);
+            Network.Send("rpc", viewID.id, name, string.Join("\t", args.Select(Network.Encode)));
         }
     }
 
