@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The home base. A bullet on it shows it destroyed and ends the game; a new co-op game shows it
-/// whole again.
+/// The home base. A bullet on it shows it destroyed and ends the game, once; a new co-op game
+/// shows it whole again.
 /// </summary>
 public class Home : MonoBehaviour
 {
@@ -11,6 +11,8 @@ public class Home : MonoBehaviour
     public Sprite homeSprite;
     public Sprite destroyedSprite;
 
+    bool isDestroyed;
+
     void Start()
     {
         Instance = this;
@@ -18,12 +20,18 @@ public class Home : MonoBehaviour
 
     public void died()
     {
+        if (isDestroyed)
+        {
+            return;
+        }
+        isDestroyed = true;
         GetComponent<SpriteRenderer>().sprite = destroyedSprite;
         GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerController>().GameOver();
     }
 
     public void Reset()
     {
+        isDestroyed = false;
         GetComponent<SpriteRenderer>().sprite = homeSprite;
     }
 }

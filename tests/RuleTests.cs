@@ -141,7 +141,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void ABulletOnTheHomeBaseDestroysItAndEndsTheGame()
+    public void ABulletOnTheHomeBaseDestroysItAndEndsTheGameOnce()
     {
         Game.NewGame();
         Game.Freeze();
@@ -150,6 +150,9 @@ public class RuleTests
         Game.Run(1.1f);
         Assert.Same(home.GetComponent<Home>().destroyedSprite, home.GetComponent<SpriteRenderer>().sprite);
         Assert.Contains("show GameOverPanel", Game.Lines);
+        Bullet(3, -5.5f, 0, CharacterType.enemy);
+        Game.Run(0.1f);
+        Assert.Single(Game.Lines, "ad interstitial shown");
     }
 
     [Fact]
