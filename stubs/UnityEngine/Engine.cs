@@ -40,7 +40,7 @@ namespace UnityEngine
             frame = 0;
             Time.timeScale = 1;
             Time.deltaTime = 0;
-            QuitRequested = escapeQueued = escapePressed = false;
+            QuitRequested = escapeQueued = escapePressed = reloadRequested = false;
             AudioListener.volume = 1;
             PlayerPrefs.values = null;
             Physics2D.ignoredLayers.Clear();
@@ -217,21 +217,23 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the method of that name if the behaviour has one; an exception is logged.</summary>
-        internal static bool Send(MonoBehaviour behaviour, string name, params object[] args)
+        internal static void Send(MonoBehaviour behaviour, string name, params object[] args)
         {
             MethodInfo method = FindMethod(behaviour.GetType(), name);
-            if (method == null || behaviour.destroyed) return false;
+            if (method == null || behaviour.destroyed) return;
             ParameterInfo[] parameters = method.GetParameters();
             object[] values = new object[parameters.Length];
-            for (int i = 0; i < values.Length; i++)
+            try
             {
-                Type type = parameters[i].ParameterType;
-                if (i >= args.Length) values[i] = parameters[i].DefaultValue;
-                else values[i] = type.IsInstanceOfType(args[i]) ? args[i] : Convert.ChangeType(args[i], type);
+                for (int i = 0; i < values.Length; i++)
+                {
+                    Type type = parameters[i].ParameterType;
+                    if (i >= args.Length) values[i] = parameters[i].DefaultValue;
+                    else values[i] = type.IsInstanceOfType(args[i]) ? args[i] : Convert.ChangeType(args[i], type);
+                }
+                method.Invoke(behaviour, values);
             }
-            try { method.Invoke(behaviour, values); }
             catch (Exception e) { LogException(e); }
-            return true;
         }
 
         internal static void SendToAll(GameObject go, string name, params object[] args)
