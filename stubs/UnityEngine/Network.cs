@@ -80,7 +80,6 @@ namespace UnityEngine
         internal BitStream(bool writing) { isWriting = writing; }
 
         public bool isWriting { get; private set; }
-        public bool isReading { get { return !isWriting; } }
 
         float Pass(float value)
         {
@@ -165,17 +164,12 @@ namespace UnityEngine
                 peer = new Peer(client, true);
                 connecting = true;
             }
-            catch (SocketException e)
+            catch (SocketException)
             {
-                Failed(NetworkConnectionError.ConnectionFailed);
+                inbox.Enqueue(() => Engine.Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed));
                 return NetworkConnectionError.ConnectionFailed;
             }
             return NetworkConnectionError.NoError;
-        }
-
-        static void Failed(NetworkConnectionError error)
-        {
-            inbox.Enqueue(() => Engine.Broadcast("OnFailedToConnect", error));
         }
 
         /// <summary>Closes the connection; the peer hears of it when its socket closes.</summary>

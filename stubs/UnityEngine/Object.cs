@@ -119,11 +119,7 @@ namespace UnityEngine
 
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
-
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-
-        public bool CompareTag(string tag) { return owner.CompareTag(tag); }
     }
 
     public class Behaviour : Component

@@ -20,15 +20,13 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
             if (AudioListener.volume > 0) Engine.Report("sound " + name);
         }
 
-        public void Stop() { isPlaying = false; }
+        /// <summary>Silent sounds have nothing to stop.</summary>
+        public void Stop() { }
     }
 
     public static class AudioListener
