@@ -54,9 +54,9 @@ public class CoopTests
             float hostSees = X(host.WaitFor("Player2(Clone) Player2"));
             Assert.True(guestSees < 1.5f);
             Assert.Equal(guestSees, hostSees, 1);
-            Assert.Contains(host.Lines, l => l.Contains(" Enemy "));
-            Assert.Contains(guest.Lines, l => l.Contains(" Enemy "));
-            Assert.Contains("sound Shoot", host.Lines);
+            host.WaitFor("Enemy");
+            guest.WaitFor("Enemy");
+            host.WaitFor("sound Shoot");
             guest.Send("quit");
             host.WaitFor("show PlayerDisconnected");
         }

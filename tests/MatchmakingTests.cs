@@ -23,8 +23,9 @@ public class MatchmakingTests
         return port;
     }
 
-    /// <summary>A copy of the example hosts; this copy joins it and asks for a game.</summary>
-    static Copy JoinAndRequest()
+    /// <summary>A copy of the example hosts; this copy joins it and asks for a game. Returns the
+    /// copy, and when the request was made.</summary>
+    static Copy JoinAndRequest(out float asked)
     {
         Game.NewFolder();
         var host = new Copy("host");
@@ -32,6 +33,7 @@ public class MatchmakingTests
         Game.Load();
         Copy.Until(() => Game.Find("RequestMultiplayerGame") != null);
         Game.Click("Request");
+        asked = Time.realtimeSinceStartup;
         host.WaitFor("show JoinMultiplayerGame");
         return host;
     }
@@ -64,7 +66,7 @@ public class MatchmakingTests
     [Fact]
     public void ARejectedRequestFallsBackToHosting()
     {
-        using (var host = JoinAndRequest())
+        using (var host = JoinAndRequest(out _))
         {
             host.Send("click Reject");
             Copy.Until(() => Game.Find("OtherPlayerRejected") != null);
@@ -75,9 +77,10 @@ public class MatchmakingTests
     [Fact]
     public void ARequestUnansweredForTwelveSecondsFallsBackToHosting()
     {
-        using (var host = JoinAndRequest())
+        float asked;
+        using (var host = JoinAndRequest(out asked))
         {
-            Game.Run(11.9f);
+            Game.Run(asked + 11.9f - Time.realtimeSinceStartup);
             Assert.Null(Game.Find("OtherPlayerRejected"));
             Game.Run(0.2f);
             Assert.NotNull(Game.Find("OtherPlayerRejected"));
