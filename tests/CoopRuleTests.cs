@@ -41,6 +41,12 @@ public class CoopRuleTests
         }
     }
 
+    /// <summary>Whether the host's tank got its 6 lives back after that line, whatever the enemies did since.</summary>
+    static bool Restarted(int fromLine)
+    {
+        return Game.Lines.Skip(fromLine).Contains("text Lives: 6");
+    }
+
     [Fact]
     public void GameOverShowsThePanelHereAndTheWaitingPanelThereAndReplayOrTenSecondsRestartBoth()
     {
@@ -50,13 +56,15 @@ public class CoopRuleTests
             Game.Player.gotHit();
             Copy.Until(() => Game.Find("GameOverPanel") != null);
             guest.WaitFor("show WaitingGameOverPanel");
+            int replay = Game.Lines.Count;
             Game.Click("Replay");
             guest.WaitFor("hide WaitingGameOverPanel");
-            Copy.Until(() => Game.Player.lives == 6);
+            Copy.Until(() => Restarted(replay));
+            replay = Game.Lines.Count;
             Game.Player.lives = 1;
             Game.Player.gotHit();
             Game.Run(12);
-            Copy.Until(() => Game.Player.lives == 6);
+            Copy.Until(() => Restarted(replay));
         }
     }
 

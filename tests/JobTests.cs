@@ -122,10 +122,10 @@ public class JobTests
     {
         Game.NewGame();
         var enemy = Game.All("Enemy").Single().GetComponent<EnemyController>();
-        enemy.MoveLeft();
-        Game.Place(enemy.gameObject, -5.6f, 0);
+        enemy.MoveRight();
+        Game.Place(enemy.gameObject, 5.6f, 0);
         Game.Run(0.1f);
-        Assert.NotEqual(MoveDirection.Left, enemy.currentDirection);
+        Assert.NotEqual(MoveDirection.Right, enemy.currentDirection);
         bool shot = false;
         for (int i = 0; i < 225 && !shot; i++)
         {

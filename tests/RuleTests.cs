@@ -39,6 +39,9 @@ public class RuleTests
         Game.Start();
         Game.Find("EnemiesFactory").GetComponent<EnemiesFactory>().MaxConcurrentEnemies = 1;
         Game.Click("NewGame");
+        Game.Run(0.1f);
+        // The one enemy stands still, as the Clock perk makes it, so that it cannot die on the mine.
+        EnemiesFactory.Instance.stopThemAll();
         Game.Run(6);
         Assert.Single(Game.All("Enemy"));
         Game.All("Enemy")[0].GetComponent<EnemyController>().enemyKilled();
@@ -65,7 +68,7 @@ public class RuleTests
     {
         Game.NewGame();
         Game.Freeze();
-        var enemies = Enumerable.Range(0, 20).Select(i => Enemy(EnemiesFactory.Instance.enemyWeakPrefab, -3, -6.7f)).ToList();
+        var enemies = Enumerable.Range(0, 40).Select(i => Enemy(EnemiesFactory.Instance.enemyWeakPrefab, -3, -6.7f)).ToList();
         Game.Run(0.04f);
         Assert.All(enemies, e => Assert.NotEqual(MoveDirection.Down, e.currentDirection));
         Assert.Contains(enemies, e => e.currentDirection == MoveDirection.Up);
@@ -166,20 +169,21 @@ public class RuleTests
         Assert.Empty(Game.All("Enemy"));
         Assert.Equal(40, Game.Player.score);
         Assert.NotEqual(new Vector3(0, 0, -10), camera.position);
+        // No enemy arrives for 10 s: one would shoot or win the level on the mine and take the perks.
+        Game.Freeze();
         Game.Run(1);
         Assert.Equal(new Vector3(0, 0, -10), camera.position);
 
         Object.Instantiate(Game.Player.perkHeart, Game.Player.transform.position, Quaternion.identity);
         Object.Instantiate(Game.Player.perkShield, Game.Player.transform.position, Quaternion.identity);
+        var untouched = Object.Instantiate(Game.Player.perkHeart, new Vector3(-5, -1), Quaternion.identity);
         Game.Run(0.1f);
         Assert.Equal(7, Game.Player.lives);
         Assert.Equal(80, Game.Player.score);
         Game.Run(9);
         Game.Player.gotHit();
         Assert.Equal(7, Game.Player.lives);
-
-        var untouched = Object.Instantiate(Game.Player.perkHeart, new Vector3(-5, -1), Quaternion.identity);
-        Game.Run(9.9f);
+        Game.Run(0.8f);
         Assert.True(untouched != null);
         Game.Run(0.2f);
         Assert.True(untouched == null);
