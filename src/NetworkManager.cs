@@ -485,6 +485,7 @@ public class NetworkManager : MonoBehaviour
         StartCoroutine(lockReplay());
         Time.timeScale = 1;
         gameOverPanel.SetActive(false);
+        isCountGoToReplayActive = false;
         networkView.RPC("replayClient", RPCMode.Others);
     }
 

@@ -55,16 +55,35 @@ public class CoopRuleTests
             Game.Player.lives = 1;
             Game.Player.gotHit();
             Copy.Until(() => Game.Find("GameOverPanel") != null);
+            float shown = Time.realtimeSinceStartup;
             guest.WaitFor("show WaitingGameOverPanel");
             int replay = Game.Lines.Count;
             Game.Click("Replay");
             guest.WaitFor("hide WaitingGameOverPanel");
             Copy.Until(() => Restarted(replay));
-            replay = Game.Lines.Count;
+            // Once the new level is ready its enemies stand still, so no shot renews the shield; the
+            // next hit falls after the 4-s shield from the death 2 s before the panel.
+            Copy.Until(() => Game.Lines.Skip(replay).Contains("sound Music1"));
+            Game.Freeze();
+            Game.Run(shown + 3 - Time.realtimeSinceStartup);
             Game.Player.lives = 1;
             Game.Player.gotHit();
-            Game.Run(12);
+            Copy.Until(() => Game.Find("GameOverPanel") != null);
+            float shownAgain = Time.realtimeSinceStartup;
+            Assert.True(shownAgain < shown + 9, "the second game over came too late to tell the countdowns apart");
+            Copy.Until(() => guest.Lines.Count(l => l == "show WaitingGameOverPanel") == 2);
+            Game.Run(shown + 10.1f - Time.realtimeSinceStartup);
+            Assert.NotNull(Game.Find("GameOverPanel"));
+            // Stopped again for the rest, so no shot at the base can bring up another panel.
+            Copy.Until(() => !Game.Player.areEnemiesStopped);
+            Game.Freeze();
+            Game.Run(shownAgain + 9.9f - Time.realtimeSinceStartup);
+            Assert.NotNull(Game.Find("GameOverPanel"));
+            replay = Game.Lines.Count;
+            Game.Run(0.2f);
+            Assert.Null(Game.Find("GameOverPanel"));
             Copy.Until(() => Restarted(replay));
+            Copy.Until(() => guest.Lines.Count(l => l == "hide WaitingGameOverPanel") == 2, () => string.Join("\n", guest.Lines));
         }
     }
 
