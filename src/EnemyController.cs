@@ -120,15 +120,20 @@ public class EnemyController : MonoBehaviour {
 	
 	// stop the enemy
 	public void stopEnemy(){
-		// Each call starts its own timer. An earlier timer still clears isStoped when it ends, so
-		// a second call does not extend a freeze.
+		// Each call starts its own timer. Only the last timer still running clears isStoped, so
+		// a second call extends a freeze.
 		StartCoroutine (stopEnemyIEnum ());
 	}
 
+	int freezesRunning = 0;
+
 	IEnumerator stopEnemyIEnum(){
+		freezesRunning++;
 		isStoped = true; 
         yield return new WaitForSeconds(STOP_TIME);
-        isStoped = false;
+        if (--freezesRunning == 0) {
+            isStoped = false;
+        }
  
 	}
 
@@ -245,7 +250,7 @@ public class EnemyController : MonoBehaviour {
 		// if has perk create the perk
 		if (hasPerk) {
 			
-			GameObject perk = new GameObject (); // default value
+			GameObject perk = null; // default value
 			if (NetworkManager.isMultiplayer) { // if this is the network multiplayer
 				if (isThisClient) { // if this client
 					if (perkType == PerkTypes.Grenade) {

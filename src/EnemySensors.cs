@@ -39,8 +39,6 @@ public class EnemySensors : MonoBehaviour {
 	}
 
 	void OnTriggerStay2D(Collider2D other){
-		// Counted before the filters, once per collider per physics step.
-		triggerCount++;
 		if (sensorType != enemyController.currentDirection) {
 			return;
 		}
@@ -48,8 +46,10 @@ public class EnemySensors : MonoBehaviour {
 			if(other.gameObject.tag == "Enemy" && other.gameObject.GetInstanceID() == enemyController.gameObject.GetInstanceID()){ // ignore the enemy's own body
 				return;
 			}
-			// Retries the turn on every 50th stay so a blocked tank does not stay stuck. At a 0.02
-			// s fixed step with one collider, that is about once a second.
+			// Counted after the filters, once per other collider per physics step. Retries the turn
+			// on every 50th stay so a blocked tank does not stay stuck. At a 0.02 s fixed step with
+			// one collider, that is about once a second.
+			triggerCount++;
 			if(triggerCount % 50 != 0){
 				return;
 			}

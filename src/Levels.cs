@@ -385,7 +385,7 @@ public class Levels : MonoBehaviour
     
         activateSceneLevel(sceneLevelNumber);
 
-        if (Network.isServer)
+        if (!NetworkManager.isMultiplayer || Network.isServer)
         {
             currentLevel.GetComponent<Level>().StartGeneratingEnemies(levelDifficulty);
         }

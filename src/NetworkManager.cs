@@ -14,7 +14,8 @@ public class NetworkManager : MonoBehaviour
 {
 
     private const string typeName = "torleza-jank-tank-1990-game";
-    private string gameName = "jank-tank-1990-join-";
+    private const string gameNamePrefix = "jank-tank-1990-join-";
+    private string gameName = gameNamePrefix;
 
     private List<HostData> availableHosts = new List<HostData>();
     private HostData[] hostList;
@@ -66,7 +67,7 @@ public class NetworkManager : MonoBehaviour
         do
         {
             port = UnityEngine.Random.Range(1000,30000);
-            gameName = gameObject + port.ToString();
+            gameName = gameNamePrefix + port.ToString();
             result = Network.InitializeServer(1, port, !Network.HavePublicAddress());
         } while (result == NetworkConnectionError.CreateSocketOrThreadFailure);
 
@@ -494,6 +495,12 @@ public class NetworkManager : MonoBehaviour
     public void replayClient()
     {
         if (Network.isServer) return;
+        // The HUD texts go back to player1 first, so createPlayer hands them to the new Player2.
+        var oldController = player2.GetComponent<PlayerController>();
+        var player1Controller = player1.GetComponent<PlayerController>();
+        player1Controller.livesDisplayText = oldController.livesDisplayText;
+        player1Controller.levelDisplayText = oldController.levelDisplayText;
+        player1Controller.scoreText = oldController.scoreText;
         Network.Destroy(GameObject.FindGameObjectWithTag ("Player2").gameObject);
 
         createPlayer();

@@ -160,12 +160,18 @@ public class PlayerController : MonoBehaviour
         StartCoroutine(stopEnemyIEnum());
     }
 
+    int freezesRunning = 0;
+
     IEnumerator stopEnemyIEnum() {
         lock(playerLock) {
+            freezesRunning++;
             areEnemiesStopped = true;
             yield return new WaitForSeconds(10);
-            areEnemiesStopped = false;
-            killedFrozenEnemy = 0;
+            // Only the last freeze still running lifts it, so a second Clock gets its full 10 s.
+            if (--freezesRunning == 0) {
+                areEnemiesStopped = false;
+                killedFrozenEnemy = 0;
+            }
         }
 
     }
@@ -323,6 +329,7 @@ public class PlayerController : MonoBehaviour
     {
         lives = 6;
         score = 0;
+        playerIsDeadNow = false;
         transform.GetComponent<Renderer>().enabled = true;
         ResetPosition();
     }

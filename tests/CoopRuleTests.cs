@@ -65,6 +65,11 @@ public class CoopRuleTests
             // next hit falls after the 4-s shield from the death 2 s before the panel.
             Copy.Until(() => Game.Lines.Skip(replay).Contains("sound Music1"));
             Game.Freeze();
+            int fired = Game.Lines.Count;
+            Game.Click("Fire");
+            Assert.Contains("sound Shoot", Game.Lines.Skip(fired));
+            Game.Find("Player2(Clone)").GetComponent<PlayerController>().gotHit(true);
+            guest.WaitFor("text Lives: 5");
             Game.Run(shown + 3 - Time.realtimeSinceStartup);
             Game.Player.lives = 1;
             Game.Player.gotHit();

@@ -102,4 +102,23 @@ public class MatchmakingTests
             host.WaitFor("show PlayerDisconnected");
         }
     }
+
+    [Fact]
+    public void AJoinedCopyThatPlaysAloneGetsEnemiesOnTheNextLevel()
+    {
+        Game.NewFolder();
+        using (var host = new Copy("host"))
+        {
+            Copy.Hosts(1);
+            Game.Load();
+            Copy.Until(() => Game.Find("RequestMultiplayerGame") != null);
+            Game.Click("NewGame");
+            Game.Run(5.2f);
+            EnemiesFactory.Instance.killThemAll(false);
+            Game.Click("Next");
+            Game.Run(0.1f);
+            Assert.Equal("2", Game.Text("Level"));
+            Assert.NotEmpty(Game.All("Enemy"));
+        }
+    }
 }
