@@ -23,15 +23,22 @@ public class MatchmakingTests
         return port;
     }
 
-    /// <summary>A copy of the example hosts; this copy joins it and asks for a game. Returns the
-    /// copy, and when the request was made.</summary>
-    static Copy JoinAndRequest(out float asked)
+    /// <summary>A copy of the example hosts; this copy joins it and is asked whether to request a
+    /// game. Returns the copy.</summary>
+    static Copy Join()
     {
         Game.NewFolder();
         var host = new Copy("host");
         Copy.Hosts(1);
         Game.Load();
         Copy.Until(() => Game.Find("RequestMultiplayerGame") != null);
+        return host;
+    }
+
+    /// <summary>Joins and asks for a game. Returns the copy, and when the request was made.</summary>
+    static Copy JoinAndRequest(out float asked)
+    {
+        var host = Join();
         Game.Click("Request");
         asked = Time.realtimeSinceStartup;
         host.WaitFor("show JoinMultiplayerGame");
@@ -91,12 +98,8 @@ public class MatchmakingTests
     [Fact]
     public void NotRequestingHostsAndTheOtherCopySeesItLeave()
     {
-        Game.NewFolder();
-        using (var host = new Copy("host"))
+        using (var host = Join())
         {
-            Copy.Hosts(1);
-            Game.Load();
-            Copy.Until(() => Game.Find("RequestMultiplayerGame") != null);
             Game.Click("NotRequest");
             Assert.True(Network.isServer);
             host.WaitFor("show PlayerDisconnected");
@@ -106,12 +109,8 @@ public class MatchmakingTests
     [Fact]
     public void AJoinedCopyThatPlaysAloneGetsEnemiesOnTheNextLevel()
     {
-        Game.NewFolder();
-        using (var host = new Copy("host"))
+        using (var host = Join())
         {
-            Copy.Hosts(1);
-            Game.Load();
-            Copy.Until(() => Game.Find("RequestMultiplayerGame") != null);
             Game.Click("NewGame");
             Game.Run(5.2f);
             EnemiesFactory.Instance.killThemAll(false);
