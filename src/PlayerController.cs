@@ -166,7 +166,7 @@ public class PlayerController : MonoBehaviour
         lock(playerLock) {
             freezesRunning++;
             areEnemiesStopped = true;
-            yield return new WaitForSeconds(10);
+            yield return new WaitForSeconds(EnemyController.STOP_TIME);
             // Only the last freeze still running lifts it, so a second Clock gets its full 10 s.
             if (--freezesRunning == 0) {
                 areEnemiesStopped = false;
@@ -327,7 +327,7 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     public void Reset()
     {
-        lives = 6;
+        lives = DEFAULT_LIVES;
         score = 0;
         playerIsDeadNow = false;
         transform.GetComponent<Renderer>().enabled = true;
@@ -431,7 +431,7 @@ public class PlayerController : MonoBehaviour
         // Sent to all peers, so every copy blinks and ignores hits for the same time.
         if (NetworkManager.isMultiplayer)
         {
-            networkView.RPC("becommingBulletProofRPC", RPCMode.All, new object[]{bulletProofTime});
+            networkView.RPC("becommingBulletProofRPC", RPCMode.All, bulletProofTime);
         }
         else
         {
@@ -561,8 +561,8 @@ public class PlayerController : MonoBehaviour
                 //instantiate a bullet object and fire it
                 Sounds.Instance.playShoot();
 
-                GameObject bulletTemp = Instantiate(bullet);
-                bulletTemp.transform.position = bulletPosition.position;
+                GameObject newBullet = Instantiate(bullet);
+                newBullet.transform.position = bulletPosition.position;
 
                 // The bullet's z angle is mapped from the facing: Down 0, Left -90, Right 90, and
                 // Up (or anything else) 180.
@@ -585,9 +585,9 @@ public class PlayerController : MonoBehaviour
                     zAngle = 180;
                 }
 
-                bulletTemp.transform.rotation = Quaternion.Euler(0, 0, zAngle);
+                newBullet.transform.rotation = Quaternion.Euler(0, 0, zAngle);
                 // Tagging the shooter lets the bullet tell player fire from enemy fire.
-                bulletTemp.GetComponent<BulletController>().shooter = CharacterType.player;
+                newBullet.GetComponent<BulletController>().shooter = CharacterType.player;
 
                 StartCoroutine(fireDelay());
             }
@@ -643,32 +643,31 @@ public class PlayerController : MonoBehaviour
         }
 
         //Send the nested objects current position
-        Vector3 posEnemy = Vector3.zero;
+        Vector3 syncPosition = Vector3.zero;
         if (stream.isWriting)
         {
-            posEnemy = transform.position;
-            stream.Serialize(ref posEnemy);
+            syncPosition = transform.position;
+            stream.Serialize(ref syncPosition);
         }
         else
         {
-            stream.Serialize(ref posEnemy);
-            transform.position = posEnemy;
+            stream.Serialize(ref syncPosition);
+            transform.position = syncPosition;
         }
         //send the nested objects rotation for a smoung rotation effect
-        Quaternion rotEnemy = Quaternion.identity;
+        Quaternion syncRotation = Quaternion.identity;
         if (stream.isWriting)
         {
-            rotEnemy = transform.localRotation;
-            stream.Serialize(ref rotEnemy);
+            syncRotation = transform.localRotation;
+            stream.Serialize(ref syncRotation);
         }
         else
         {
-            stream.Serialize(ref rotEnemy);
-            transform.localRotation = rotEnemy;
+            stream.Serialize(ref syncRotation);
+            transform.localRotation = syncRotation;
         }
 
-        // 4 is MoveDirection.None, used as the value before reading.
-        int currentDirectionInt = 4;
+        int currentDirectionInt = (int)MoveDirection.None;
         if (stream.isWriting) {
 
             currentDirectionInt = (int)currentDirection;
@@ -682,7 +681,7 @@ public class PlayerController : MonoBehaviour
         }
 
 
-        int moveDirectionInt = 4;
+        int moveDirectionInt = (int)MoveDirection.None;
         if (stream.isWriting)
         {
 
