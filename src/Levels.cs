@@ -20,14 +20,13 @@ public class Levels : MonoBehaviour
     {
         get
         {
-            //levelNumber should not be divisible by LevelsPerDifficulty
+            //levelNumber should not be divisible by levels.Length
             if (levelNumber % levels.Length == 0)
             {
                 levelNumber++;
             }
 
-            var res = levelNumber % levels.Length;
-            return res;
+            return levelNumber % levels.Length;
         }
 
     }
@@ -108,8 +107,7 @@ public class Levels : MonoBehaviour
             {
                 levelNumber++;
             }
-            var sceneLevelNumberTemp = levelNumber % levels.Length;
-            networkView.RPC("GetMultiplayerClientLevelReady", RPCMode.Others, levelNumber, sceneLevelNumberTemp);
+            networkView.RPC("GetMultiplayerClientLevelReady", RPCMode.Others, levelNumber, levelNumber % levels.Length);
         }
     }
 
@@ -178,20 +176,20 @@ public class Levels : MonoBehaviour
 	}
 
     /// <summary>
-    /// The argument is a scene index, not levelNumber. Destroy is deferred to the end of the frame,
-    /// so the old and new levels briefly exist together.
+    /// Destroy is deferred to the end of the frame, so the old and new levels briefly exist
+    /// together.
     /// </summary>
-    public void activateSceneLevel(int levelNumber)
+    public void activateSceneLevel(int sceneLevelNumber)
     {
         //We should first destruct the previous lavel 
         Destroy(currentLevel);
 
         //Then Instantiate the new level
-        currentLevel = Instantiate<GameObject>(levels[levelNumber].gameObject, levels[levelNumber].gameObject.transform.position, levels[levelNumber].gameObject.transform.rotation);
+        currentLevel = Instantiate<GameObject>(levels[sceneLevelNumber].gameObject, levels[sceneLevelNumber].gameObject.transform.position, levels[sceneLevelNumber].gameObject.transform.rotation);
 
         currentLevel.transform.SetParent(this.gameObject.transform);
 
-		currentLevel.transform.localScale = levels[levelNumber].transform.localScale;
+		currentLevel.transform.localScale = levels[sceneLevelNumber].transform.localScale;
 
 		currentLevel.SetActive (true);
     }
@@ -218,7 +216,7 @@ public class Levels : MonoBehaviour
         Time.timeScale = 1;
         mainMenu.SetActive(false);
 
-        //levelNumber should not be divisible by LevelsPerDifficulty
+        //levelNumber should not be divisible by levels.Length
         if (levelNumber % levels.Length == 0)
         {
             levelNumber++;
@@ -373,7 +371,7 @@ public class Levels : MonoBehaviour
         //Increasing by a value of 1
         levelNumber++;
 
-        //levelNumber should not be divisible by LevelsPerDifficulty
+        //levelNumber should not be divisible by levels.Length
         if (levelNumber % levels.Length == 0)
         {
             levelNumber++;
