@@ -450,7 +450,7 @@ public class NetworkManager : MonoBehaviour
         {
             yield return new WaitForSeconds(1);
             gameOverPanel.SetActive(true);
-            StartCoroutine(countGoToNextLevel());
+            StartCoroutine(countGoToReplay());
         }
         else
         {
@@ -462,7 +462,7 @@ public class NetworkManager : MonoBehaviour
 
     private bool isCountGoToReplayActive = true;
 
-    private IEnumerator countGoToNextLevel()
+    private IEnumerator countGoToReplay()
     {
         yield return StartCoroutine(Levels.WaitForRealSeconds(10f));
 
@@ -501,7 +501,7 @@ public class NetworkManager : MonoBehaviour
         player1Controller.livesDisplayText = oldController.livesDisplayText;
         player1Controller.levelDisplayText = oldController.levelDisplayText;
         player1Controller.scoreText = oldController.scoreText;
-        Network.Destroy(GameObject.FindGameObjectWithTag ("Player2").gameObject);
+        Network.Destroy(GameObject.FindGameObjectWithTag ("Player2"));
 
         createPlayer();
         networkView.RPC("replayServerFinilize", RPCMode.Others);
