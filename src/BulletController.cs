@@ -44,7 +44,7 @@ public class BulletController : MonoBehaviour
         if (hitObject.tag == "Env")
         {
             // Env objects without a BrickController still stop the bullet but take no damage.
-            if (!(hitObject.GetComponent<BrickController>() == null))
+            if (hitObject.GetComponent<BrickController>() != null)
             {
                 hitObject.GetComponent<BrickController>().gotHit();
 
@@ -90,7 +90,7 @@ public class BulletController : MonoBehaviour
         else if (hitObject.tag == "Home")
         {
             // The home base is hit whoever fired and whatever the network role.
-            hitObject.gameObject.GetComponent<Home>().died();
+            hitObject.GetComponent<Home>().died();
             displayDust();
             Destroy(this.gameObject); 
         }

@@ -101,11 +101,9 @@ public class EnemiesFactory : MonoBehaviour {
 
 
         this.enemies = new EnemyToGenerate[newEnemiesLength];
-        int l = 0;
         for (int i = 0; i < newEnemiesLength; i++)
         {
-            l = i % enemies.Length;
-            this.enemies[i] = enemies[l];
+            this.enemies[i] = enemies[i % enemies.Length];
         }
 
        enemiesPanelController.remainingEnemies = this.enemies.Length;

@@ -105,7 +105,7 @@ public class EnemyController : MonoBehaviour {
 			// RPC.
 			networkView.RPC ("thankHasPerkRPC", RPCMode.All, (int)perkType);
 		} else {
-			thankHasPerkRPC(((int)perkType));
+			thankHasPerkRPC((int)perkType);
 		}
 	}
 
@@ -230,7 +230,7 @@ public class EnemyController : MonoBehaviour {
 		if (NetworkManager.isMultiplayer) { // if the multiplayer is on
 			// Other peers get false and only show the effects. The killing peer runs it with true,
 			// so only that peer spawns network perks and destroys the object.
-			networkView.RPC ("enemyKilledRPC", RPCMode.Others, new object[]{false  }); // let's call this method for the other people in the lobby
+			networkView.RPC ("enemyKilledRPC", RPCMode.Others, false); // let's call this method for the other people in the lobby
 			enemyKilledRPC (true);
 		} else {
 			enemyKilledRPC (false);

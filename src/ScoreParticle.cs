@@ -24,8 +24,8 @@ public class ScoreParticle : MonoBehaviour {
 	/// Each call makes a new instance that removes itself after 4 seconds.
 	/// </summary>
 	public void CreateScoreParticle(Vector3 position){ // creates a score particle at the given position
-		GameObject scopeSpriteGameObject = Instantiate(scoreParticlePrefab); // instantiate the score particle prefab
-		scopeSpriteGameObject.transform.position = position; // set the position of score particle
-		Destroy (scopeSpriteGameObject, 4.0f); // destroy the score particle after 4 seconds
+		GameObject scoreParticle = Instantiate(scoreParticlePrefab); // instantiate the score particle prefab
+		scoreParticle.transform.position = position; // set the position of score particle
+		Destroy (scoreParticle, 4.0f); // destroy the score particle after 4 seconds
 	}
 }
