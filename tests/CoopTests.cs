@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Linq;
 using Xunit;
 
-/// <summary>Jobs 18 and 19: two copies of the example program on this machine.</summary>
+/// <summary>Matchmaking and co-op: two copies of the example program on this machine.</summary>
 public class CoopTests
 {
     static Copy Host()
